@@ -1,0 +1,2 @@
+namespace VBS2EXECommandLine.My {
+}
