@@ -78,8 +78,8 @@ namespace VBS2EXECommandLine {
             } catch (Exception ex) {
             }
             // Trim removes the unused padding and the removal of NUL drops the terminator the call
-            // writes after the name.
-            result = Strings.Replace(Strings.Trim(SharedName), "\0", "", 1, -1, CompareMethod.Text);
+            // writes after the name. Replace gives null for an empty string, which is taken as "".
+            result = Strings.Replace(Strings.Trim(SharedName), "\0", "", 1, -1, CompareMethod.Text) ?? "";
 
             return result;
         }
