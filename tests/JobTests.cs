@@ -42,9 +42,8 @@ namespace VBS2EXECommandLine.Tests {
             return Run(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VBS2EXECommandLine.exe"), aArgs);
         }
 
-        private string Write(string sName, string sText) {
+        private void Write(string sName, string sText) {
             File.WriteAllText(Path.Combine(sDir, sName), sText);
-            return sName;
         }
 
         private string Read(string sName) {
