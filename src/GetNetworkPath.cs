@@ -16,23 +16,20 @@ namespace VBS2EXECommandLine {
         /// and that drive is mapped. For example "X:\dir\a.vbs" with X: mapped to "\\srv\share"
         /// gives "\\srv\share\dir\a.vbs". Any exception also falls back to the input.
         /// </summary>
-        public object ConvertLocal2NetworkPath(string sPath) {
-            object result = default(object);
+        public string ConvertLocal2NetworkPath(string sPath) {
             string sDrive;
             string sOther;
             string sNetworkPath = "";
-            string func = "";
+            string sResult = "";
 
             sOther = "";
 
 
 
 
-            func = sPath;
+            sResult = sPath;
 
             try {
-                func = sPath;
-
                 // Needs at least three characters, so "C:" alone or an empty string is returned as
                 // is; a null path throws and is returned as null.
                 if ((sPath.Length > 2)) {
@@ -47,15 +44,14 @@ namespace VBS2EXECommandLine {
                         // An unmapped or local drive yields an empty share name, which leaves the
                         // path untouched.
                         if (sNetworkPath != "") {
-                            func = sNetworkPath + sOther;
+                            sResult = sNetworkPath + sOther;
                         }
                     }
                 }
-            } catch (Exception ret) {
+            } catch (Exception) {
             }
 
-            result = func;
-            return result;
+            return sResult;
         }
 
         /// <summary>
@@ -63,7 +59,6 @@ namespace VBS2EXECommandLine {
         /// fails, since the buffer then stays all spaces.
         /// </summary>
         public string getNetworkpath(string sDrive) {
-            string result = default(string);
             int iRC;
             string SharedName = "";
 
@@ -75,13 +70,11 @@ namespace VBS2EXECommandLine {
                 string withVar = Strings.UCase(sDrive);
                 int dwSize = 100;
                 iRC = WNetGetConnection(ref withVar, ref SharedName, ref dwSize);
-            } catch (Exception ex) {
+            } catch (Exception) {
             }
             // Trim removes the unused padding and the removal of NUL drops the terminator the call
             // writes after the name. Replace gives null for an empty string, which is taken as "".
-            result = Strings.Replace(Strings.Trim(SharedName), "\0", "", 1, -1, CompareMethod.Text) ?? "";
-
-            return result;
+            return Strings.Replace(Strings.Trim(SharedName), "\0", "", 1, -1, CompareMethod.Text) ?? "";
         }
     }
 }

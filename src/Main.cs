@@ -1,5 +1,4 @@
 using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 using System;
 
 namespace VBS2EXECommandLine {
@@ -143,7 +142,7 @@ namespace VBS2EXECommandLine {
                 if (sScriptFile == "" | !System.IO.File.Exists(sScriptFile)) {
                     bModeViaHelp = true;
                 } else {
-                    sScriptFile = Conversions.ToString(oNet.ConvertLocal2NetworkPath(sScriptFile));
+                    sScriptFile = oNet.ConvertLocal2NetworkPath(sScriptFile);
                 }
 
                 // When settings come from the script, a bad script path is not reported here and
