@@ -67,9 +67,9 @@ namespace VBS2EXECommandLine {
             SharedName = Strings.Space((100));
 
             try {
-                string withVar = Strings.UCase(sDrive);
+                string sLocalName = Strings.UCase(sDrive);
                 int dwSize = 100;
-                iRC = WNetGetConnection(ref withVar, ref SharedName, ref dwSize);
+                iRC = WNetGetConnection(ref sLocalName, ref SharedName, ref dwSize);
             } catch (Exception) {
             }
             // Trim removes the unused padding and the removal of NUL drops the terminator the call

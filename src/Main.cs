@@ -74,19 +74,19 @@ namespace VBS2EXECommandLine {
                                 break;
                             case "/mode:":
                                 s = Strings.Right(sArgValue, (sArgValue.Length - sArg.Length));
-                                string withVar = s.Trim().ToLower();
-                                if (((withVar == "w") | (withVar == "wscript") | (withVar == "wscript.exe"))) {
+                                string sMode = s.Trim().ToLower();
+                                if (sMode == "w" || sMode == "wscript" || sMode == "wscript.exe") {
                                     eStart = VBS2EXE.VBS2EXEFunc.StartType.WSC;
                                     sScriptHost = "wscript.exe";
                                 } else {
-                                    if (((withVar == "c") | (withVar == "cscript") | (withVar == "cscript.exe"))) {
+                                    if (sMode == "c" || sMode == "cscript" || sMode == "cscript.exe") {
                                         eStart = VBS2EXE.VBS2EXEFunc.StartType.CSC;
                                         sScriptHost = "cscript.exe";
                                     } else {
                                         // An unrecognised mode value leaves the previous setting
                                         // in place, so a later valid /mode: wins and an invalid
                                         // one is ignored.
-                                        if (((withVar == "s") | (withVar == "start") | (withVar == "direct") | (withVar == "call"))) {
+                                        if (sMode == "s" || sMode == "start" || sMode == "direct" || sMode == "call") {
                                             eStart = VBS2EXE.VBS2EXEFunc.StartType.Start;
                                             sScriptHost = "start";
                                         }
