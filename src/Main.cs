@@ -19,7 +19,7 @@ namespace VBS2EXECommandLine {
             int i;
             bool bUseDefaultOuputFilename;
             bool bModeViaHelp;
-            bool bProblemInCommandLine;
+            bool bIsOption;
             string s;
             string sArg;
             string sFileName;
@@ -34,7 +34,7 @@ namespace VBS2EXECommandLine {
             int iArgCnt = My.MyProject.Application.CommandLineArgs.Count;
 
             s = "";
-            bProblemInCommandLine = false;
+            bIsOption = false;
             sArg = "";
             bModeViaHelp = false;
             iParam = 0;
@@ -55,18 +55,17 @@ namespace VBS2EXECommandLine {
                 int iUBound = iArgCnt - 1;
                 for (i = 0; i <= iUBound; i = i + 1) {
                     sArgValue = My.MyProject.Application.CommandLineArgs[i];
-                    // Here the flag only marks an argument of the form "/name:value"; it is reset
-                    // for every argument.
-                    bProblemInCommandLine = false;
+                    // Marks an argument of the form "/name:value"; reset for every argument.
+                    bIsOption = false;
 
                     // The colon must come after at least two characters, so "/:x" and "/a:x" count
                     // as plain arguments, not options.
                     if ((((Strings.Left(sArgValue, 1) == "/") & (Strings.InStr(sArgValue, ":", CompareMethod.Text) > 2)))) {
                         sArg = Strings.Left(sArgValue, Strings.InStr(sArgValue, ":", CompareMethod.Text));
-                        bProblemInCommandLine = true;
+                        bIsOption = true;
                     }
 
-                    if ((bProblemInCommandLine)) {
+                    if (bIsOption) {
                         // Unknown "/name:" options are ignored without error.
                         switch (Strings.LCase(sArg)) {
                             case "/icon:":
