@@ -22,7 +22,6 @@ namespace VBS2EXECommandLine {
             bool bIsOption;
             string s;
             string sArg;
-            string sFileName;
             int iParam;
             string sArgValue;
             string sOutFile;
@@ -52,8 +51,7 @@ namespace VBS2EXECommandLine {
             if ((iArgCnt == 0)) {
                 bModeViaHelp = true;
             } else {
-                int iUBound = iArgCnt - 1;
-                for (i = 0; i <= iUBound; i = i + 1) {
+                for (i = 0; i < iArgCnt; i++) {
                     sArgValue = My.MyProject.Application.CommandLineArgs[i];
                     // Marks an argument of the form "/name:value"; reset for every argument.
                     bIsOption = false;
